@@ -1,0 +1,32 @@
+using System;
+using System.IO;
+using QRGenerator;
+namespace QRGenerator
+{
+	public class QRGenerator
+	{
+		public string GenerateQRCode(string qrText){
+			QRCoder.QRCodeGenerator QrGenerator = new QRCoder.QRCodeGenerator();
+			// ECC level Q lets about a quarter of the symbol be damaged and still decode.
+			QRCoder.QRCodeData QrCodeInfo = QrGenerator.CreateQrCode(qrText, QRCoder.QRCodeGenerator.ECCLevel.Q);
+			QRCoder.QRCode QrCode = new QRCoder.QRCode(QrCodeInfo);
+			// 20 pixels per module.
+			System.Drawing.Bitmap GetGraphic = QrCode.GetGraphic(20);
+			var imageBytes = BitmapToBytes(GetGraphic);
+			string str64 = Convert.ToBase64String(imageBytes);
+			return str64;
+		}
+		/// <summary>
+		/// Encodes as PNG rather than the bitmap's in-memory format, so the Base64 string can be
+		/// embedded as image/png data.
+		/// </summary>
+		public static byte[] BitmapToBytes(System.Drawing.Bitmap img)
+		{
+			using (MemoryStream stream = new MemoryStream())
+			{
+				img.Save(stream, System.Drawing.Imaging.ImageFormat.Png);
+				return stream.ToArray();
+			}
+		}
+	}
+}
