@@ -30,7 +30,7 @@ namespace QRCodeGenerator
         {
             linkLabelText.LinkVisited = true;
 
-            Process.Start(m_Supportpage);
+            Process.Start(m_Homepage);
         }
 
         private void okButton_Click(object sender, EventArgs e)

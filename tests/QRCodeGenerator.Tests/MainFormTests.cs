@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Reflection;
@@ -96,10 +97,24 @@ namespace QRCodeGenerator.Tests
         }
 
         [Fact]
-        public void HelpDialogShowsTheVersion()
+        public void HelpDialogShowsTheVersionAndOpensTheShownHomepage()
         {
-            using (var dialog = new HelpDialog("https://software.example", "https://software.example/support"))
+            // Mono opens no URL here, so the homepage is a script that leaves a file behind.
+            string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(folder);
+            string homepage = Path.Combine(folder, "homepage"), opened = Path.Combine(folder, "opened");
+            File.WriteAllText(homepage, "#!/bin/sh\ntouch '" + opened + "'\n");
+            Process.Start("chmod", "+x " + homepage).WaitForExit();
+            using (var dialog = new HelpDialog(homepage, Path.Combine(folder, "support")))
+            {
                 Assert.Equal("QRCodeGenerator Ver 1.0.0", Field<Label>(dialog, "labelSoftware").Text);
+                Assert.Equal(homepage, Field<LinkLabel>(dialog, "linkLabelText").Text);
+                Call(dialog, "linkLabelText_Clicked", dialog, null);
+            }
+            for (int i = 0; i < 50 && !File.Exists(opened); i++)
+                System.Threading.Thread.Sleep(100);
+            Assert.True(File.Exists(opened));
+            Directory.Delete(folder, true);
         }
 
         [Fact]
