@@ -204,6 +204,11 @@ namespace QRCodeGenerator
             if(m_TextBox.Text=="")
             {
                 m_SaveButton.Enabled=false;
+                m_TextBuffer = "";
+                Image oldImage = m_PictureBox.Image;
+                m_PictureBox.Image = null;
+                if(oldImage!=null)
+                    oldImage.Dispose();
                 m_PictureBox.Refresh();
                 return;
             }
@@ -223,8 +228,8 @@ namespace QRCodeGenerator
                     m_ApplicationName,
                     MessageBoxButtons.OK,
                     MessageBoxIcon.Stop);
-                m_TextBox.Text = m_TextBuffer;
                 m_MessageBoxFlag=false;
+                m_TextBox.Text = m_TextBuffer;
             }
         }
 
@@ -239,7 +244,10 @@ namespace QRCodeGenerator
             int height_offset = (m_PictureBox.Height-codesize)/2;
             QR.WriteBar( text, width_offset, height_offset, codesize, codesize ,graphics);
             graphics.Dispose();
+            Image oldImage = m_PictureBox.Image;
             m_PictureBox.Image = bitmap;
+            if(oldImage!=null)
+                oldImage.Dispose();
         }
 
         private bool QRCodePreviewCheck(int codesize)
