@@ -121,7 +121,7 @@ namespace QRCodeGenerator
             string savepath = m_SaveFileDialog.FileName;
             string extension = Path.GetExtension(savepath);
 
-            switch(extension)
+            switch(extension.ToLower())
             {
                 case ".bmp":
                         QR.SaveFileType = DotNetBarcode.SaveFileTypes.bmp;
@@ -139,6 +139,7 @@ namespace QRCodeGenerator
                         MessageBox.Show(
                             "対応していないファイル形式が指定されたため、保存できませんでした。",
                             this.Text);
+                        e.Cancel = true;
                         return;
             }
 
