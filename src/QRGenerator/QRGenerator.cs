@@ -6,15 +6,17 @@ namespace QRGenerator
 	public class QRGenerator
 	{
 		public string GenerateQRCode(string qrText){
-			QRCoder.QRCodeGenerator QrGenerator = new QRCoder.QRCodeGenerator();
+			using (QRCoder.QRCodeGenerator QrGenerator = new QRCoder.QRCodeGenerator())
 			// ECC level Q lets about a quarter of the symbol be damaged and still decode.
-			QRCoder.QRCodeData QrCodeInfo = QrGenerator.CreateQrCode(qrText, QRCoder.QRCodeGenerator.ECCLevel.Q);
-			QRCoder.QRCode QrCode = new QRCoder.QRCode(QrCodeInfo);
+			using (QRCoder.QRCodeData QrCodeInfo = QrGenerator.CreateQrCode(qrText, QRCoder.QRCodeGenerator.ECCLevel.Q))
+			using (QRCoder.QRCode QrCode = new QRCoder.QRCode(QrCodeInfo))
 			// 20 pixels per module.
-			System.Drawing.Bitmap GetGraphic = QrCode.GetGraphic(20);
-			var imageBytes = BitmapToBytes(GetGraphic);
-			string str64 = Convert.ToBase64String(imageBytes);
-			return str64;
+			using (System.Drawing.Bitmap GetGraphic = QrCode.GetGraphic(20))
+			{
+				var imageBytes = BitmapToBytes(GetGraphic);
+				string str64 = Convert.ToBase64String(imageBytes);
+				return str64;
+			}
 		}
 		/// <summary>
 		/// Encodes as PNG rather than the bitmap's in-memory format, so the Base64 string can be
