@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using QRGenerator;
 namespace QRGenerator
 {
 	public class QRGenerator
@@ -11,11 +10,9 @@ namespace QRGenerator
 			using (QRCoder.QRCodeData QrCodeInfo = QrGenerator.CreateQrCode(qrText, QRCoder.QRCodeGenerator.ECCLevel.Q))
 			using (QRCoder.QRCode QrCode = new QRCoder.QRCode(QrCodeInfo))
 			// 20 pixels per module.
-			using (System.Drawing.Bitmap GetGraphic = QrCode.GetGraphic(20))
+			using (System.Drawing.Bitmap QrCodeImage = QrCode.GetGraphic(20))
 			{
-				var imageBytes = BitmapToBytes(GetGraphic);
-				string str64 = Convert.ToBase64String(imageBytes);
-				return str64;
+				return Convert.ToBase64String(BitmapToBytes(QrCodeImage));
 			}
 		}
 		/// <summary>
