@@ -64,21 +64,20 @@ namespace ReadXMLFromURL
             {
                 if (ex.Status == WebExceptionStatus.ProtocolError)
                 {
-                    HttpWebResponse errres = (HttpWebResponse)ex.Response;
                     title = "入力エラー";
                     message = "入力内容が正しくありません。\r\n再度確認して入力しなおしてください。";
                 }
                 else
                 {
                     title = "接続エラー";
-                    message = ex.Message.ToString();
+                    message = ex.Message;
                 }
                 return false;
             }
             catch (Exception ex)
             {
                 title = "システムエラー";
-                message = ex.Message.ToString();
+                message = ex.Message;
                 return false;
             }
             finally
