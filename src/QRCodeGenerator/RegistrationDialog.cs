@@ -11,15 +11,15 @@ namespace QRCodeGenerator {
 	public class RegistrationDialog : Form {
 
 		// クラス変数
-		string HomepageURL;			// ソフトウェアのホームページのURL
+		string OrderpageURL;			// ソフトウェア購入ページのURL
 		string RegistrationXMLDirectory;	// ユーザー登録用XMLが存在するサーバ上のディレクトリ
 		string RegistrationXMLURL;		// ユーザー登録用XMLのURL
 		
 		// コンストラクタ
-		public RegistrationDialog(string homepage,
+		public RegistrationDialog(string orderpage,
 					  string registration_xml){
 			
-			this.HomepageURL = homepage;
+			this.OrderpageURL = orderpage;
 			// The directory is used as a prefix: the user ID and ".xml" are appended, so "dir/"
 			// with ID "A1" gives "dir/A1.xml". It must end with its separator.
 			this.RegistrationXMLDirectory = registration_xml;
@@ -73,7 +73,7 @@ namespace QRCodeGenerator {
 		// ソフトウェア購入画面へのリンクラベルハンドラ
 		void linkLabel_Clicked(object sender, LinkLabelLinkClickedEventArgs e) {
 			linkLabel.LinkVisited = true;
-			CallApplication.OpenDefaultBrowser(HomepageURL);
+			CallApplication.OpenDefaultBrowser(OrderpageURL);
 		}
 		
 		// キャンセルボタンのハンドラ
